@@ -86,7 +86,7 @@ public class BTNodeScript : MonoBehaviour
 
 						if (Network.isServer && myMarble.GetComponent<BTMarble> ().myPlayerType == GameEnum.PlayerType.Player1) {
 								BTGameController.instance.selectedNode1 = gameObject;
-								AudioManager.Instance.wrongTapSound.Play ();
+								AudioManager.Instance.correctTapSound.Play ();
 						} else if (Network.isClient && myMarble.GetComponent<BTMarble> ().myPlayerType == GameEnum.PlayerType.Player2) {
 								BTGameController.instance.selectedNode1 = gameObject;
 								AudioManager.Instance.correctTapSound.Play ();

@@ -26,8 +26,10 @@ namespace UnityEngine
 			}
 			Engine.objects.Remove (go);
 			go.transform.parent = null;
-			foreach (Component c in go.components)
+			foreach (Component c in go.components) {
+				c.destroyed = true;
 				Engine.Call (c, "OnDestroy");
+			}
 			foreach (Transform child in go.transform.children.ToArray ())
 				Destroy (child.gameObject);
 		}
