@@ -52,6 +52,15 @@ public class MenuTests {
 	}
 
 	[Fact]
+	public void JoinWithNoPhoneHostingFailsAndGoesBackToIdle () {
+		Phone phone = new Phone ();
+		Program.Type ("join");
+		phone.Run (0.1f);
+		Assert.Contains ("Can't connect to the networking server", phone.output.ToString ());
+		Assert.Equal (BluetoothMultiplayerMode.IDLE, BluetoothMultiplayerAndroid.CurrentMode ());
+	}
+
+	[Fact]
 	public void SecondControllerInTheMenuDestroysItself () {
 		new Phone ();
 		Object first = Phone.Find<BluetoothMultiplayerAndroidController> ();
