@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation) {
 			GameObject from = (GameObject)original, go = new GameObject (from.name + "(Clone)");
-			foreach (Component c in from.components.Skip (1)) {
+			foreach (Component c in from.components.Skip (1)) { // all but the Transform, which comes first
 				Component copy = (Component)c.MemberwiseClone ();
 				copy.gameObject = go;
 				go.components.Add (copy);
@@ -158,7 +158,6 @@ namespace UnityEngine
 		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
 		public override bool Equals (object o) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode () { return 0; }
-		public override string ToString () { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Vector2 {

@@ -9,9 +9,12 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class BoardTests {
 	Phone phone = new Phone ("TwoPlayerBluetooth");
+	int placedBeforeTwoSeconds;
 
 	public BoardTests () {
-		phone.Run (2.1f);
+		phone.Run (1.9f);
+		placedBeforeTwoSeconds = Object.FindObjectsOfType (typeof(BTMarble)).Length;
+		phone.Run (0.2f);
 	}
 
 	static void Place (int prefab, params int[] xy) {
@@ -36,6 +39,7 @@ public class BoardTests {
 
 	[Fact]
 	public void ServerPlacesPlayer1MarblesOnceTwoSecondsAfterStart () {
+		Assert.Equal (0, placedBeforeTwoSeconds);
 		BTMarble[] marbles = Object.FindObjectsOfType (typeof(BTMarble)).Cast<BTMarble> ().ToArray ();
 		Assert.Equal (16, marbles.Length);
 		foreach (BTMarble marble in marbles) {
