@@ -17,22 +17,22 @@ public static class Program {
 		Game.offlineUserName = args [0];
 		Game.myBetAmount = int.Parse (args [1]);
 		Begin ();
+		// End of input comes through the queue as null, after every line typed before it.
 		ConcurrentQueue<string> typed = new ConcurrentQueue<string> ();
-		bool ended = false;
 		new Thread (() => {
 			string line;
 			while ((line = Console.ReadLine ()) != null)
 				typed.Enqueue (line);
-			ended = true;
+			typed.Enqueue (null);
 		}) { IsBackground = true }.Start ();
 		Stopwatch clock = Stopwatch.StartNew ();
 		for (float last = 0; ; Thread.Sleep (20)) {
-			bool done = ended;
 			string line;
-			while (typed.TryDequeue (out line))
+			while (typed.TryDequeue (out line)) {
+				if (line == null)
+					return;
 				Type (line);
-			if (done)
-				return;
+			}
 			float now = (float)clock.Elapsed.TotalSeconds;
 			Engine.Frame (now - last);
 			last = now;
