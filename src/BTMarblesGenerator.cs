@@ -18,9 +18,8 @@ public class BTMarblesGenerator : MonoBehaviour
 		startTime = Time.time;
 		player1Marbles = new GameObject ("Player1Marbles");
 		player2Marbles = new GameObject ("Player2Marbles");
-		// Marbles are placed once, two seconds after Start; the repeat interval comes from
-		// generationTime, which is set nowhere in this class.
-		InvokeRepeating ("GenerateMarbles", 2, generationTime);
+		// Marbles are placed once, two seconds after Start.
+		Invoke ("GenerateMarbles", 2);
 	}
 
 	void GenerateMarbles ()

@@ -107,8 +107,8 @@ namespace UnityEngine
 
 		public static void print (object message) { Debug.Log (message); }
 
-		public void InvokeRepeating (string method, float time, float repeatRate) {
-			Engine.invokes.Add (new Engine.Invoke { who = this, method = method, at = Time.time + time, rate = repeatRate });
+		public void Invoke (string method, float time) {
+			Engine.invokes.Add (new Engine.Invoke { who = this, method = method, at = Time.time + time });
 		}
 	}
 
@@ -269,7 +269,7 @@ namespace UnityEngine
 		public class Invoke {
 			public MonoBehaviour who;
 			public string method;
-			public float at, rate;
+			public float at;
 		}
 
 		public static List<(string name, Action build)> scenes = new List<(string name, Action build)> ();
@@ -314,10 +314,7 @@ namespace UnityEngine
 				if (!i.who.gameObject) {
 					invokes.Remove (i);
 				} else if (Time.time >= i.at) {
-					if (i.rate > 0)
-						i.at += i.rate;
-					else
-						invokes.Remove (i);
+					invokes.Remove (i);
 					Call (i.who, i.method);
 				}
 			}
