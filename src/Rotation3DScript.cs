@@ -18,8 +18,8 @@ public class Rotation3DScript : MonoBehaviour
 	
 	bool rand;
 	void ApplyForce(){
-		float xc = Random.Range(3, -3);
-		float yc = Random.Range(3, 4);
+		float xc = Random.Range(3f, -3f);
+		float yc = Random.Range(3f, 4f);
 		
 		rigidbody.AddForce(new Vector3(xc, yc, 0f), ForceMode.Impulse );
 	}

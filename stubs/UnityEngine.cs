@@ -178,7 +178,7 @@ namespace UnityEngine
 		static System.Random random = new System.Random ();
 
 		public static float value { get { return (float)random.NextDouble (); } }
-		public static int Range (int min, int max) { return min + (int)(value * (max - min)); }
+		public static float Range (float min, float max) { return min + value * (max - min); }
 	}
 
 	public static class Time {
