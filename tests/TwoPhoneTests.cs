@@ -56,6 +56,8 @@ public class TwoPhoneTests : IDisposable {
 	public void Dispose () {
 		host.process.Kill ();
 		guest.process.Kill ();
+		host.process.WaitForExit ();
+		guest.process.WaitForExit ();
 	}
 
 	[Fact]
