@@ -40,13 +40,13 @@ public class BTNodeScript : MonoBehaviour
 		[RPC] void _OnMouseDown (NetworkViewID _networkviewId)
 		{
 				// The RPC carries the sender's view ID, and only the node with a matching ID acts.
-				// This replays the opponent's tap without the ownership and IsMovable checks the
-				// sender already made.
+				// This replays the opponent's tap without the ownership check the sender already
+				// made; a marble that may not move now is selected on neither device.
 				if (_networkviewId != networkView.viewID) {
 						return;
 				}
 
-				if (BTGameController.instance.selectedNode1 == null && HaveMarble) {
+				if (BTGameController.instance.selectedNode1 == null && HaveMarble && myMarble.GetComponent<BTMarble> ().IsMovable) {
 						iTween.ScaleTo (myMarble, iTween.Hash ("x", 1.2f, "y", 1.2f, "z", 1.2f, "time", 0.2F));
 
 						BTGameController.instance.selectedNode1 = gameObject;

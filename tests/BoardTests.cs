@@ -124,8 +124,8 @@ public class BoardTests {
 			Tap (2, 1, 2, 3);
 		} else {
 			// The opponent's taps arrive as the RPC that its phone sends.
-			Tap (2, 1, 2, 2);
 			Place (1, 2, 3);
+			Tap (2, 1, 2, 2);
 			foreach (BTNodeScript node in new[] { Phone.Node (2, 3), Phone.Node (2, 1) })
 				node.gameObject.SendMessage ("_OnMouseDown", node.networkView.viewID);
 		}

@@ -78,7 +78,8 @@ public class TwoPhoneTests : IDisposable {
 	public void TapsAreReplayedOnTheOtherPhone () {
 		Meet ();
 		guest.Look (FullBoard);
-		host.Type ("tap 2 3", "tap 2 1", "tap 2 2");
+		// The last tap is on a marble of the host's that may not move now: neither phone selects it.
+		host.Type ("tap 2 3", "tap 2 1", "tap 2 2", "tap 1 1");
 		guest.Look ("2 2 2\n 222 \n22222\n22222\n..1..\n11.11\n11111\n 111 \n1 1 1\n");
 		guest.Type ("tap 2 3", "tap 2 1");
 		const string Captured = "score: 0-1\n2 2 2\n 222 \n22222\n22.22\n.....\n11211\n11111\n 111 \n1 1 1\n";
