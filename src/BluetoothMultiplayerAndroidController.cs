@@ -108,7 +108,8 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 	{ 
 		if (_initResult) {                         
 			Debug.Log("Current Mode "+BluetoothMultiplayerAndroid.CurrentMode());
-			// counter is only ever raised, so one instance goes past this check once.
+			// counter stops a second join while one waits in IDLE; it is cleared when the join
+			// ends.
 			if (BluetoothMultiplayerAndroid.CurrentMode () == BluetoothMultiplayerMode.IDLE && counter == 0) {
 				counter++;
 				if (BluetoothMultiplayerAndroid.IsBluetoothEnabled ()) {
@@ -131,6 +132,7 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 
 	void OnBackButtonClick ()
 	{
+		counter = 0;
 		// Plugin errors are swallowed so leaving the screen is never blocked.
 		try {
 			BluetoothMultiplayerAndroid.StopDiscovery ();
@@ -256,6 +258,7 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 	void onBluetoothConnectToServerFailed (BluetoothDevice device)
 	{//Called for client if server not created
 		Debug.Log ("onBluetoothConnectToServerFailed(): " + device.name + " [" + device.address + "]");
+		counter = 0;
 	}
 	
 	// We are not "discoverable", but connected to BT instance, only for client.
@@ -263,6 +266,7 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 	{//called for client
 
 		Debug.Log ("onBluetoothConnectedToServer(): " + device.name + " [" + device.address + "]");
+		counter = 0;
 		
 		// The Unity client connects to loopback, and the plugin carries the traffic over
 		// Bluetooth.
@@ -321,8 +325,9 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 		Game.opponentName = name;
 
 
-		// After this, the controller can no longer send RPCs in any scene.
-		Destroy (this.networkView);
+		// The view stops synchronizing but still carries RPCs, so a later connection exchanges
+		// settings again.
+		this.networkView.enabled = false;
 		// Each device leaves for the game scene only after it has received the opponent's bet and
 		// name.
 		Application.LoadLevel ("TwoPlayerBluetooth");

@@ -33,6 +33,7 @@ namespace UnityEngine
 	public class NetworkView : Component {
 		public NetworkViewID viewID;
 		public NetworkPlayer owner;
+		public bool enabled = true;
 
 		/// <summary>Scene views are numbered in the scene's order, so both phones agree.</summary>
 		public NetworkView () {

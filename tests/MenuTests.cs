@@ -58,6 +58,9 @@ public class MenuTests {
 		phone.Run (0.1f);
 		Assert.Contains ("Can't connect to the networking server", phone.output.ToString ());
 		Assert.Equal (BluetoothMultiplayerMode.IDLE, BluetoothMultiplayerAndroid.CurrentMode ());
+		Program.Type ("join");
+		phone.Run (0.1f);
+		Assert.Equal (2, phone.output.ToString ().Split ("Can't connect").Length - 1);
 	}
 
 	[Fact]

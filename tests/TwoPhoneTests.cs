@@ -38,6 +38,11 @@ public class TwoPhoneTests : IDisposable {
 			Assert.Contains (text, Output ());
 		}
 
+		public void Forget () {
+			lock (output)
+				output.Clear ();
+		}
+
 		public string Output () {
 			lock (output)
 				return output.ToString ();
@@ -89,10 +94,15 @@ public class TwoPhoneTests : IDisposable {
 	}
 
 	[Fact]
-	public void WhenTheGuestLeavesTheHostReturnsToTheMenu () {
+	public void WhenTheGuestLeavesTheHostReturnsToTheMenuAndTheGuestCanJoinAgain () {
 		Meet ();
 		guest.Type ("back");
 		host.Look ("Player disconnected: 1");
 		host.Look ("scene: Menu");
+		host.Forget ();
+		guest.Forget ();
+		guest.Type ("join");
+		host.Look ("scene: TwoPlayerBluetooth");
+		guest.Look ("Client is generating");
 	}
 }
