@@ -54,7 +54,7 @@ public class BTNodeScript : MonoBehaviour
 						iTween.ScaleTo (myMarble, iTween.Hash ("x", 1, "y", 1, "time", 0.2F));
 						BTGameController.instance.selectedNode1 = null;
 				} else if (BTGameController.instance.selectedNode1 != null && BTGameController.instance.selectedNode1 != gameObject) {
-						DoStuff ();
+						MoveSelectedMarbleHere ();
 				}
 
 		}
@@ -95,12 +95,12 @@ public class BTNodeScript : MonoBehaviour
 						iTween.ScaleTo (myMarble, iTween.Hash ("x", 1, "y", 1, "time", 0.2F));
 						BTGameController.instance.selectedNode1 = null;
 				} else if (BTGameController.instance.selectedNode1 != null && BTGameController.instance.selectedNode1 != gameObject) {
-						DoStuff ();
+						MoveSelectedMarbleHere ();
 				}
 		}
 
 
-		void DoStuff ()
+		void MoveSelectedMarbleHere ()
 		{
 				bool isMove = false;
 				bool CheckForMarbleKill = false;
