@@ -108,11 +108,11 @@ public class BTNodeScript : MonoBehaviour
 
 				BTNodeScript source = BTGameController.instance.selectedNode1.GetComponent<BTNodeScript> ();
 				// This vector points from this node (the target) to the selected source.
-				// CoustomNormalized cuts each axis to its sign, so a jump of (2,-2,0) and a step
+				// CustomNormalized cuts each axis to its sign, so a jump of (2,-2,0) and a step
 				// of (1,-1,0) both map to SouthEat.
 				Vector3 direction = (BTGameController.instance.selectedNode1.transform.position) - (transform.position);
 
-				direction = CoustomNormalized (direction);
+				direction = CustomNormalized (direction);
 				GameEnum.NodeDirection dirEnum = GetEnumOfADirection (direction);
 			
 				// The target must list the direction that leads back to the source. If it does
@@ -328,7 +328,7 @@ public class BTNodeScript : MonoBehaviour
 		}
 
 		/// <summary>
-		/// Exact matches only. Input from CoustomNormalized has components of -1, 0 or 1, and
+		/// Exact matches only. Input from CustomNormalized has components of -1, 0 or 1, and
 		/// anything unlisted, such as (0,0,1), gives None.
 		/// </summary>
 		GameEnum.NodeDirection GetEnumOfADirection (Vector3 direction)
@@ -370,7 +370,7 @@ public class BTNodeScript : MonoBehaviour
 		/// <summary>
 		/// Sign of each component, where zero stays zero: (3,-0.5,0) gives (1,-1,0).
 		/// </summary>
-		Vector3 CoustomNormalized (Vector3 value)
+		Vector3 CustomNormalized (Vector3 value)
 		{
 				float newXValue = value.x != 0 ? value.x / Mathf.Abs (value.x) : 0;
 				float newYValue = value.y != 0 ? value.y / Mathf.Abs (value.y) : 0;
