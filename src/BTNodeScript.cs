@@ -250,7 +250,6 @@ public class BTNodeScript : MonoBehaviour
 		/// </summary>
 		bool CheckMarbleIsMovable_Extra ()
 		{
-				bool isMovable = false;
 				for (int i = 0; i < nodeTransform.Length; ++i) {
 						if (nodeTransform [i] == null) {
 								continue;
@@ -277,8 +276,6 @@ public class BTNodeScript : MonoBehaviour
 		/// </summary>
 		Transform GetNodeInADirection (GameEnum.NodeDirection direction)
 		{
-
-				Vector3 directionToRayCast = GetVectorOfADirection (direction);
 
 				if (myDirections [(int)direction] != GameEnum.NodeDirection.None) {
 						return nodeTransform [(int)direction];
@@ -318,7 +315,7 @@ public class BTNodeScript : MonoBehaviour
 				} else if (direction == GameEnum.NodeDirection.Down) {
 						directionToRayCast = Vector3.down;
 				} else if (direction == GameEnum.NodeDirection.SouthWest) {
-						directionToRayCast = new Vector3 (-1, -1, 0);
+						directionToRayCast = southWest;
 				} else if (direction == GameEnum.NodeDirection.Left) {
 						directionToRayCast = Vector3.left;
 				} else if (direction == GameEnum.NodeDirection.NorthWest) {
