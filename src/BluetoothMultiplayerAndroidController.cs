@@ -230,7 +230,7 @@ public class BluetoothMultiplayerAndroidController : MonoBehaviour
 	{//called for client
 		Debug.Log ("onBluetoothDevicePicked(): " + device.name + " [" + device.address + "]");
 		// Port is 28000, which fits in a ushort.
-		BluetoothMultiplayerAndroid.Connect (device.address, (ushort)Port);
+		BluetoothMultiplayerAndroid.Connect (device.address, Port);
 	}
 	
 	// For server: client/BluetoothDevice instance disconnected.
