@@ -4,7 +4,6 @@ public class BTMarblesGenerator : MonoBehaviour
 {
 
 	public GameObject[] marblePrefab;
-	private float generationTime ;
 	private float startTime;
 	public  GameObject[] player1MarblesRef;
 	public  GameObject[] player2MarblesRef;
